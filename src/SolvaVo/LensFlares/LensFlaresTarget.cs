@@ -105,6 +105,9 @@ namespace SolvaVo.LensFlares
 
         public void RefreshTarget()
         {
+            targets.Clear();
+
+            RefreshTargets();
         }
     }
 }
