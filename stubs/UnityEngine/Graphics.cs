@@ -55,18 +55,12 @@ namespace UnityEngine
     public class Texture
     {
         public string name;
-        public int width;
-        public int height;
     }
 
-    /// <summary>A blank texture of the given size; it holds no pixels.</summary>
+    /// <summary>A blank texture; it holds no pixels.</summary>
     public sealed class Texture2D : Texture
     {
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
+        public Texture2D(int width, int height) { }
     }
 
     public sealed class MaterialPropertyBlock
