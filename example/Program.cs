@@ -42,7 +42,7 @@ LensFlareAsset asset = new LensFlareAsset
         new LensFlareAsset.FlareElements { m_ImageIndex = 0, m_Position = 0.5f, m_Size = 0.3f, m_Color = new Color(0.5f, 0.5f, 1f), m_Rotate = true },
     },
 };
-LensFlareObject sun = AddFlare("Sun", new Vector3(0f, 2f, 100f), new Color(1f, 0.9f, 0.7f));
+AddFlare("Sun", new Vector3(0f, 2f, 100f), new Color(1f, 0.9f, 0.7f));
 LensFlareObject lamp = AddFlare("Lamp", new Vector3(3f, 0f, 20f), Color.red);
 
 layer.profile.Add(new QualitySettingsShadowsVolume { m_ShadowCascades = new ShadowCascadesParameter { value = ShadowCascades.FOUR_CASCADES_SHADOWS } });
@@ -53,9 +53,12 @@ layer.profile.Add(new RenderSettingsVolume
     m_FoliageCorrection = new FloatParameter { value = 0.3f },
     m_HeroRimColor = new ColorParameter { value = new Color(1f, 0.8f, 0.2f) },
 });
-layer.profile.Add(new AmbientOcclusionVolume { Intensity = new FloatParameter { value = 0.8f } });
-layer.profile.Add(new HxVolumetricVolume { m_Density = new FloatParameter { value = 0.1f } });
-layer.profile.Add(new SunShaftsVolume { sunShaftIntensity = new FloatParameter { value = 1.5f } });
+AmbientOcclusionVolume occlusionVolume = new AmbientOcclusionVolume { Intensity = new FloatParameter { value = 0.8f } };
+layer.profile.Add(occlusionVolume);
+HxVolumetricVolume volumetricVolume = new HxVolumetricVolume { m_Density = new FloatParameter { value = 0.1f } };
+layer.profile.Add(volumetricVolume);
+SunShaftsVolume sunShaftsVolume = new SunShaftsVolume { sunShaftIntensity = new FloatParameter { value = 1.5f } };
+layer.profile.Add(sunShaftsVolume);
 layer.profile.Add(new WindTargetVolume
 {
     m_Main = new FloatParameter { value = 1.2f },
@@ -85,7 +88,8 @@ Console.WriteLine($"SunShafts: enabled {sunShafts.enabled}, intensity {sunShafts
 Console.WriteLine($"WindTarget: main {wind.m_Main}, turbulence {wind.m_Turbulence}, pulse {wind.m_PulseMagnitude} at {wind.m_PulseFrequency}, direction {wind.m_WindDirection}");
 Console.WriteLine($"Wind globals: _WindMain {Global("_WindMain")}, _WindTurbulence {Global("_WindTurbulence")}, _WindPulseMagnitude {Global("_WindPulseMagnitude")}, _WindPulseFrequency {Global("_WindPulseFrequency")}, _WindDirection {Shader.GetGlobalVector(Shader.PropertyToID("_WindDirection"))}");
 Console.WriteLine($"BloomVolume renders: {bloom.IsEnabledAndSupported(frame, true)}");
-Console.WriteLine("Main Camera lists flares: " + string.Join(", ", flaresTarget.Targets().Select(f => $"{f.gameObject.name} (visible {f.IsVisible(camera)})")));
+flaresTarget.RefreshTarget();
+Console.WriteLine("Main Camera lists flares, after RefreshTarget: " + string.Join(", ", flaresTarget.Targets().Select(f => $"{f.gameObject.name} (visible {f.IsVisible(camera)})")));
 Console.WriteLine("Last frame drew:");
 foreach (CommandBuffer.Command command in frame.command.commands)
 {
@@ -103,6 +107,20 @@ foreach (CommandBuffer.Command command in frame.command.commands)
             break;
     }
 }
+
+occlusionVolume.enabled.value = false;
+volumetricVolume.enabled.value = false;
+sunShaftsVolume.enabled.value = false;
+layer.RenderFrame();
+Console.WriteLine($"Volumes off: AmplifyOcclusionEffect enabled {occlusion.enabled}, HxVolumetricCamera enabled {volumetric.enabled}, SunShafts enabled {sunShafts.enabled}");
+volumetricVolume.enabled.value = true;
+sunShaftsVolume.enabled.value = true;
+HxVolumetricVolume.SetEnableOverride(false);
+SunShaftsVolume.SetEnableOverride(false);
+layer.RenderFrame();
+Console.WriteLine($"Volumes on, global overrides off: HxVolumetricCamera enabled {volumetric.enabled}, SunShafts enabled {sunShafts.enabled}");
+lamp.enabled = false;
+Console.WriteLine("Lamp disabled, Main Camera lists: " + string.Join(", ", flaresTarget.Targets().Select(f => f.gameObject.name)));
 
 LensFlareObject AddFlare(string name, Vector3 position, Color color)
 {
