@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Rendering.PostProcessing
 {
-    public enum PostProcessEvent { BeforeTransparent, BeforeStack, AfterStack }
+    public enum PostProcessEvent { BeforeTransparent, BeforeStack }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class PostProcessAttribute : Attribute
