@@ -22,7 +22,7 @@ SunShafts sunShafts = cameraObject.AddComponent<SunShafts>();
 
 shadowsTarget.m_ShadowDistance = 80f;
 shadowsTarget.m_ShadowNearPlaneOffset = 2f;
-shadowsTarget.m_ShadowCascades = 1;
+shadowsTarget.m_ShadowCascades = 2;
 shadowsTarget.m_ShadowCascade2Split = 0.25f;
 shadowsTarget.Refresh();
 Console.WriteLine($"QualitySettingsShadowsTarget: distance {QualitySettings.shadowDistance}, near offset {QualitySettings.shadowNearPlaneOffset}, cascades {QualitySettings.shadowCascades}, 2-split {QualitySettings.shadowCascade2Split}");

@@ -41,13 +41,13 @@ public class QualitySettingsShadowsTarget : MonoBehaviour
         {
             QualitySettings.shadowCascades = m_ShadowCascades;
         }
-        // Splits are written only for a cascade count of 1 or 2. Other counts leave both splits
-        // untouched.
-        if (m_ShadowCascades == 1 && QualitySettings.shadowCascade2Split != m_ShadowCascade2Split)
+        // Only the split that matches the cascade count (2 or 4) is written. Other counts leave
+        // both splits untouched.
+        if (m_ShadowCascades == 2 && QualitySettings.shadowCascade2Split != m_ShadowCascade2Split)
         {
             QualitySettings.shadowCascade2Split = m_ShadowCascade2Split;
         }
-        if (m_ShadowCascades == 2)
+        if (m_ShadowCascades == 4)
         {
             Vector3 shadowCascade4Split = QualitySettings.shadowCascade4Split;
             if (shadowCascade4Split.x != m_ShadowCascade4Split.x || shadowCascade4Split.y != m_ShadowCascade4Split.y || shadowCascade4Split.z != m_ShadowCascade4Split.z)

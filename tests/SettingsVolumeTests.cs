@@ -23,31 +23,31 @@ public class SettingsVolumeTests : SceneTest
         target.enabled = false;
         target.m_ShadowDistance = 80f;
         target.m_ShadowNearPlaneOffset = 2f;
-        target.m_ShadowCascades = 1;
+        target.m_ShadowCascades = 2;
         target.m_ShadowCascade2Split = 0.25f;
 
         target.enabled = true;
 
         Assert.Equal(80f, QualitySettings.shadowDistance);
         Assert.Equal(2f, QualitySettings.shadowNearPlaneOffset);
-        Assert.Equal(1, QualitySettings.shadowCascades);
+        Assert.Equal(2, QualitySettings.shadowCascades);
         Assert.Equal(0.25f, QualitySettings.shadowCascade2Split);
     }
 
     [Fact]
-    public void ShadowsTargetWritesTheSplitsForCountsOneAndTwoOnly()
+    public void ShadowsTargetWritesOnlyTheSplitOfItsCascadeCount()
     {
         ResetQualitySettings();
         QualitySettingsShadowsTarget target = Add<QualitySettingsShadowsTarget>(new GameObject("Camera"));
         target.m_ShadowCascade2Split = 0.3f;
         target.m_ShadowCascade4Split = new Vector3(0.1f, 0.2f, 0.4f);
 
-        target.m_ShadowCascades = 4;
+        target.m_ShadowCascades = 1;
         target.Refresh();
         Assert.Equal(0f, QualitySettings.shadowCascade2Split);
         Assert.Equal(Vector3.zero, QualitySettings.shadowCascade4Split);
 
-        target.m_ShadowCascades = 2;
+        target.m_ShadowCascades = 4;
         target.Refresh();
         Assert.Equal(0f, QualitySettings.shadowCascade2Split);
         Assert.Equal(new Vector3(0.1f, 0.2f, 0.4f), QualitySettings.shadowCascade4Split);
