@@ -81,7 +81,7 @@ namespace UnityEngine
     /// <summary>
     /// Its setters copy the arrays they are given and its getters return copies, as Unity's do.
     /// </summary>
-    public sealed class Mesh
+    public sealed class Mesh : Object
     {
         private Vector3[] vertexArray = new Vector3[0];
         private Vector2[] uvArray = new Vector2[0];

@@ -43,7 +43,13 @@ namespace UnityEngine
         }
     }
 
-    public class Component
+    /// <summary>Base of the engine's objects. Nothing native stands behind them here, so destroying releases nothing.</summary>
+    public class Object
+    {
+        public static void DestroyImmediate(Object obj) { }
+    }
+
+    public class Component : Object
     {
         public GameObject gameObject { get; internal set; }
 

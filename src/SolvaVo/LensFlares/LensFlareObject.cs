@@ -74,6 +74,18 @@ namespace SolvaVo.LensFlares
         }
 
         /// <summary>
+        /// The mesh is created at runtime and is not released with the component, so it is
+        /// destroyed here.
+        /// </summary>
+        void OnDestroy()
+        {
+            if (mesh != null)
+            {
+                DestroyImmediate(mesh);
+            }
+        }
+
+        /// <summary>
         /// Visibility restarts at 0 so a re-enabled flare fades in instead of popping on.
         /// </summary>
         protected void DoOnEnable()
