@@ -69,6 +69,7 @@ public class LensFlareTests : SceneTest
     {
         Camera camera = CameraWith().GetComponent<Camera>();
         Assert.False(Flare(new Vector3(100f, 0f, 10f)).IsVisible(camera));
+        Assert.False(Flare(new Vector3(0f, 0f, -10f)).IsVisible(camera));
 
         LensFlareObject flare = Flare(new Vector3(0f, 0f, 10f));
         Assert.True(flare.IsVisible(camera));

@@ -123,16 +123,16 @@ namespace SolvaVo.LensFlares
         }
 
         /// <summary>
-        /// True only when the flare's position falls inside the camera's viewport and, unless every
-        /// layer is ignored, nothing solid lies between it and the camera.
+        /// True only when the flare's position falls inside the camera's viewport, in front of the
+        /// camera, and, unless every layer is ignored, nothing solid lies between it and the camera.
         /// </summary>
         public bool IsVisible(Camera camera)
         {
             Vector3 pos = this.transform.position;
 
-            Vector2 viewportPosition = (Vector2)camera.WorldToViewportPoint(pos);
+            Vector3 viewportPosition = camera.WorldToViewportPoint(pos);
             if (viewportPosition.x < 0f || viewportPosition.x > 1f
-                || viewportPosition.y < 0f || viewportPosition.y > 1f)
+                || viewportPosition.y < 0f || viewportPosition.y > 1f || viewportPosition.z < 0f)
             {
                 return false;
             }
