@@ -199,7 +199,7 @@ public class LensFlareTests : SceneTest
     }
 
     [Fact]
-    public void LensFlaresVolumeDrawsEachVisibleFlareThenCopiesTheSource()
+    public void LensFlaresVolumeCopiesTheSourceThenDrawsEachVisibleFlare()
     {
         LensFlaresVolume volume = new LensFlaresVolume();
         PostProcessLayer layer = CameraWith(volume);
@@ -210,10 +210,10 @@ public class LensFlareTests : SceneTest
 
         var commands = layer.RenderFrame().command.commands;
 
-        Assert.Equal(new[] { "BeginSample", "DrawMesh", "Blit", "EndSample" }, commands.ConvertAll(c => c.kind));
-        Assert.Same(flare.GetMesh(), commands[1].mesh);
-        Assert.Same(Texture, commands[1].properties.GetTexture(Shader.PropertyToID("_LensTex")));
-        Assert.Null(commands[2].material);
+        Assert.Equal(new[] { "BeginSample", "Blit", "DrawMesh", "EndSample" }, commands.ConvertAll(c => c.kind));
+        Assert.Null(commands[1].material);
+        Assert.Same(flare.GetMesh(), commands[2].mesh);
+        Assert.Same(Texture, commands[2].properties.GetTexture(Shader.PropertyToID("_LensTex")));
 
         volume.enabled.value = false;
         Assert.Empty(layer.RenderFrame().command.commands);

@@ -44,6 +44,9 @@ namespace UnityEngine.Rendering.PostProcessing
             var c = context.command;
 
             c.BeginSample("LensFlares");
+            // The source is copied to the destination before the flare meshes are queued, so the
+            // flares are drawn over the copy instead of being overwritten by it.
+            context.command.Blit(context.source, context.destination);
             List<LensFlareObject> flares = settings.lensFlaresTarget.Targets();
             int flareLen = flares.Count;
             if (flareLen > 0) {
@@ -55,9 +58,6 @@ namespace UnityEngine.Rendering.PostProcessing
                     RenderLensFlare(c, sheet, flares[i], flares[i].IsVisible(context.camera));
                 }
             }
-            // The source is copied to the destination after the flare meshes are queued, so those
-            // flare blits are not drawn onto the destination.
-            context.command.Blit(context.source, context.destination);
             c.EndSample("LensFlares");
         }
 
