@@ -147,7 +147,7 @@ public class CameraEffectVolumeTests : SceneTest
     }
 
     [Fact]
-    public void WindTargetVolumeCopiesTheWindAndTheTargetPublishesIt()
+    public void WindTargetVolumeCopiesTheWindPassesTheFrameOnAndTheTargetPublishesIt()
     {
         WindTargetVolume volume = new WindTargetVolume();
         volume.m_Main.value = 1.5f;
@@ -158,7 +158,10 @@ public class CameraEffectVolumeTests : SceneTest
         PostProcessLayer layer = CameraWith(volume);
         WindTarget wind = Add<WindTarget>(layer.gameObject);
 
-        layer.RenderFrame();
+        var commands = layer.RenderFrame().command.commands;
+
+        Assert.Equal("Blit", Assert.Single(commands).kind);
+        Assert.Equal("destination", commands[0].destination.name);
 
         Assert.Equal(1.5f, wind.m_Main);
         Assert.Equal(0.5f, wind.m_Turbulence);

@@ -30,6 +30,10 @@ namespace UnityEngine.Rendering.PostProcessing
     {
         public override void Render(PostProcessRenderContext context)
         {
+            // The frame passes through unchanged, so the effects after this one read a filled
+            // destination.
+            context.command.Blit(context.source, context.destination);
+
             // Cameras without a WindTarget component are skipped silently.
             WindTarget target = context.camera.GetComponent<WindTarget>();
             
