@@ -24,7 +24,7 @@ namespace UnityEngine.Rendering.PostProcessing
 
             // Cached after the first successful lookup. With no LensFlaresTarget on the camera,
             // the effect reports unsupported.
-            if (lensFlaresTarget == null) lensFlaresTarget = (LensFlaresTarget)context.camera.GetComponent<LensFlaresTarget>();
+            if (lensFlaresTarget == null) lensFlaresTarget = context.camera.GetComponent<LensFlaresTarget>();
             if (lensFlaresTarget == null) return false;
 
             lensFlaresTarget.enabled = enabled.value;
