@@ -41,13 +41,11 @@ namespace UnityEngine.Rendering.PostProcessing
 
             // settings holds the values the stack has already blended across overlapping volumes
             // for this camera.
-            WindTargetVolume volume = settings;
-
-            target.m_Main = volume.m_Main;
-            target.m_Turbulence = volume.m_Turbulence;
-            target.m_PulseMagnitude = volume.m_PulseMagnitude;
-            target.m_PulseFrequency = volume.m_PulseFrequency;
-            target.m_WindDirection = volume.m_WindDirection;
+            target.m_Main = settings.m_Main;
+            target.m_Turbulence = settings.m_Turbulence;
+            target.m_PulseMagnitude = settings.m_PulseMagnitude;
+            target.m_PulseFrequency = settings.m_PulseFrequency;
+            target.m_WindDirection = settings.m_WindDirection;
             // Called every frame this effect renders, after all five values are set, so the wind
             // is rebuilt from a complete, consistent set.
             target.RefreshWind();
