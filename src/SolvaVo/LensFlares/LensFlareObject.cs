@@ -274,8 +274,8 @@ namespace SolvaVo.LensFlares
                     triangleStartIndex += m_Flare.m_trianglesCount[i];
                 }
 
-                int x = 0;
-                int y = 0;
+                int imageVertexStart = 0;
+                int vertexOffset = 0;
 
                 if (totalVerticesCount != vertices.Length)
                 {
@@ -302,8 +302,6 @@ namespace SolvaVo.LensFlares
                     worldPos = new Vector3[totalVerticesCount];
                 }
 
-                Vector3 position = this.transform.position;
-
                 int sharedVertexCounter = 0;
                 int sharedTriangleCounter = 0;
                 for (int f = 0; f < flaresCount; f++)
@@ -315,7 +313,7 @@ namespace SolvaVo.LensFlares
                         continue;
                     }
                     int verticesCount = m_Flare.m_verticesCount[imageIndex];
-                    x = verticesStart[imageIndex];
+                    imageVertexStart = verticesStart[imageIndex];
                     int trianglesCount = m_Flare.m_trianglesCount[imageIndex];
                     int trianglesStartIndex = trianglesStart[imageIndex];
 
@@ -350,13 +348,13 @@ namespace SolvaVo.LensFlares
 
                     for (int v = 0; v < verticesCount; v++)
                     {
-                        vertices[sharedVertexCounter] = m_Flare.m_vertices[x + v];
-                        uvs[sharedVertexCounter] = m_Flare.m_uv[x + v];
+                        vertices[sharedVertexCounter] = m_Flare.m_vertices[imageVertexStart + v];
+                        uvs[sharedVertexCounter] = m_Flare.m_uv[imageVertexStart + v];
                         colors[sharedVertexCounter] = color;
                         lensflare_data[sharedVertexCounter] = dataV;
                         // Every vertex carries the flare's world position so the shader can place
                         // the whole flare from one point.
-                        worldPos[sharedVertexCounter] = position;
+                        worldPos[sharedVertexCounter] = worldPosition;
 
                         sharedVertexCounter++;
                     }
@@ -365,11 +363,11 @@ namespace SolvaVo.LensFlares
                         // Triangle indices in the asset are local to one image, so they are offset
                         // by the vertices already written; two 4-vertex quads put the second
                         // quad's index 0 at 4.
-                        triangles[sharedTriangleCounter] = y + m_Flare.m_triangles[trianglesStartIndex + t];
+                        triangles[sharedTriangleCounter] = vertexOffset + m_Flare.m_triangles[trianglesStartIndex + t];
 
                         sharedTriangleCounter++;
                     }
-                    y += verticesCount;
+                    vertexOffset += verticesCount;
                 }
 
                 // Clear before assigning, because setting vertices with a different count would
@@ -387,7 +385,6 @@ namespace SolvaVo.LensFlares
             }
             else
             {
-                Vector3 position = transform.position;
                 if (useColor)
                 {
                     if (totalVerticesCount != colors.Length)
@@ -411,7 +408,7 @@ namespace SolvaVo.LensFlares
                 }
 
                 int sharedVertexCounter = 0;
-                int sharedTriangleCounter = 0;
+                int elementVertexStart = 0;
                 for (int f = 0; f < flaresCount; f++)
                 {
                     int imageIndex = m_Flare.m_Elements[f].m_ImageIndex;
@@ -424,10 +421,8 @@ namespace SolvaVo.LensFlares
                     if (useColor)
                     {
                         Color color = m_Flare.m_Elements[f].m_UseLightColor ? m_Flare.m_Elements[f].m_Color * m_Color : m_Flare.m_Elements[f].m_Color;
-                        // The vertex start for this element comes from the running total kept in
-                        // sharedTriangleCounter, which counts vertices, not triangles; each stream
-                        // rewinds to it.
-                        sharedVertexCounter = sharedTriangleCounter;
+                        // Each stream rewinds to this element's first vertex.
+                        sharedVertexCounter = elementVertexStart;
                         for (int v = 0; v < verticesCount; v++)
                         {
                             colors[sharedVertexCounter] = color;
@@ -460,7 +455,7 @@ namespace SolvaVo.LensFlares
                             dataV.w = m_Intensity;
                         }
 
-                        sharedVertexCounter = sharedTriangleCounter;
+                        sharedVertexCounter = elementVertexStart;
                         for (int v = 0; v < verticesCount; v++)
                         {
                             lensflare_data[sharedVertexCounter] = dataV;
@@ -470,17 +465,17 @@ namespace SolvaVo.LensFlares
                     }
                     if (useWorld)
                     {
-                        sharedVertexCounter = sharedTriangleCounter;
+                        sharedVertexCounter = elementVertexStart;
                         for (int v = 0; v < verticesCount; v++)
                         {
-                            worldPos[sharedVertexCounter] = position;
+                            worldPos[sharedVertexCounter] = worldPosition;
 
                             sharedVertexCounter++;
                         }
                     }
                     // Advances by vertices so the next element's streams begin where this one's
                     // vertices end.
-                    sharedTriangleCounter += verticesCount;
+                    elementVertexStart += verticesCount;
                 }
                 if (useColor)
                 {
