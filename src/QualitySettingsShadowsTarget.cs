@@ -43,11 +43,11 @@ public class QualitySettingsShadowsTarget : MonoBehaviour
         }
         // Only the split that matches the cascade count (2 or 4) is written. Other counts leave
         // both splits untouched.
-        if (m_ShadowCascades == 2 && QualitySettings.shadowCascade2Split != m_ShadowCascade2Split)
+        if (m_ShadowCascades == (int)ShadowCascades.TWO_CASCADES_SHADOWS && QualitySettings.shadowCascade2Split != m_ShadowCascade2Split)
         {
             QualitySettings.shadowCascade2Split = m_ShadowCascade2Split;
         }
-        if (m_ShadowCascades == 4)
+        if (m_ShadowCascades == (int)ShadowCascades.FOUR_CASCADES_SHADOWS)
         {
             Vector3 shadowCascade4Split = QualitySettings.shadowCascade4Split;
             if (shadowCascade4Split.x != m_ShadowCascade4Split.x || shadowCascade4Split.y != m_ShadowCascade4Split.y || shadowCascade4Split.z != m_ShadowCascade4Split.z)
