@@ -118,11 +118,11 @@ namespace UnityEngine.Rendering.PostProcessing
             Shader.SetGlobalFloat(_RimCorrection, m_RimCorrection);
             Shader.SetGlobalFloat(_FoliageCorrection, m_FoliageCorrection);
 
-            Color hrc = m_HeroRimColor;
+            Color heroRimColor = m_HeroRimColor;
             // Hero rim is active when the color has any nonzero RGB or HeroRimNormals is above
             // zero. For example, black with normals at 0.5 still enables it. When inactive, only
             // the keyword is cleared and the old globals stay set.
-            if(hrc.r + hrc.g + hrc.b > 0 || m_HeroRimNormals > 0) {
+            if(heroRimColor.r + heroRimColor.g + heroRimColor.b > 0 || m_HeroRimNormals > 0) {
                 Shader.SetGlobalColor(_HeroRimColor, m_HeroRimColor);
                 Shader.SetGlobalFloat(_HeroRimPower, m_HeroRimPower);
                 Shader.SetGlobalFloat(_HeroRimSun, m_HeroRimSun);
